@@ -216,6 +216,9 @@ public class AIScript : MonoBehaviour
 		// All AI decisions run from this 0.35 s tick through delFunc. Update only handles movement
 		// and turning every frame.
 		InvokeRepeating("Update2", 0f, 0.35f);
+		InvokeRepeating("CheckPlayer", 0.5f, 0.5f);
+		InvokeRepeating("ChangeTargets", 1f, 1f);
+		InvokeRepeating("LookForHide", 1f, 1f);
 		
 		delFunc = Idle;
 		
@@ -555,6 +558,7 @@ public class AIScript : MonoBehaviour
 		}
 		else
 		{
+			moveTarget = escLoc;
 			Move(escLoc);
 			
 			if(coroutineRunning)
@@ -1197,11 +1201,11 @@ public class AIScript : MonoBehaviour
 				
 				Debug.Log("Setting escape");
 				escLoc = escWP;
-				// CancelInvoke also stops Update2, PlayGrowl and the 0.2 s IsVisual. Only IsVisual
-				// is restarted, every second, so delFunc (Escape) is no longer called by the 0.35
-				// s tick from here on.
+				// CancelInvoke also stops PlayGrowl, the target checks and the 0.2 s IsVisual.
+				// IsVisual is restarted every second, and the 0.35 s tick goes on running Escape.
 				CancelInvoke();
 				InvokeRepeating("IsVisual", 0f, 1f);
+				InvokeRepeating("Update2", 0f, 0.35f);
 				
 				StopAllCoroutines();
 				coroutineRunning = false;

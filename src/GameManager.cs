@@ -10,7 +10,7 @@ public class GameManager : MonoBehaviour {
 	public GameObject loading; //loading screen
 	public GameObject gameOver;
 	public GameObject bloodScreen;
-	private GameObject resumebutton; //resume button
+	public GameObject resumebutton; //resume button in the pause menu
 
 	private bool showInterstitial;
 

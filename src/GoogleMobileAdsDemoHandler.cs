@@ -1,0 +1,6 @@
+using GoogleMobileAds.Api;
+
+/*	the in-app purchase handler given to the interstitial */
+public class GoogleMobileAdsDemoHandler : IInAppPurchaseHandler {
+
+}

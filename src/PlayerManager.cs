@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/*	the player's health */
+public class PlayerManager : MonoBehaviour {
+
+	public int health = 20;
+
+	private bool dead;
+
+	public void InjectDamage (int dama) {
+		health -= dama;
+		Debug.Log ("Player health " + health);
+
+		if (health <= 0 && !dead) {
+			dead = true;
+			GameManager.Instance.PlayerDied ();
+		}
+	}
+}
