@@ -217,8 +217,8 @@ public class AIScript : MonoBehaviour
 		// and turning every frame.
 		InvokeRepeating("Update2", 0f, 0.35f);
 		InvokeRepeating("CheckPlayer", 0.5f, 0.5f);
-		InvokeRepeating("ChangeTargets", 1f, 1f);
-		InvokeRepeating("LookForHide", 1f, 1f);
+		InvokeRepeating("ChangeTargets", 2f, 2f);
+		InvokeRepeating("LookForHide", 2f, 2f);
 		
 		delFunc = Idle;
 		
@@ -701,7 +701,8 @@ public class AIScript : MonoBehaviour
 		{
 			timeDelay = 0f;
 			delFunc = Attack;
-			_animator.SetBool(ATTACK_BIT_PARAM, true);
+			attackType = ATTACK_BIT_PARAM;
+			_animator.SetBool(attackType, true);
 		}
 
 		
@@ -904,7 +905,7 @@ public class AIScript : MonoBehaviour
 						bulObj.GetComponent<LineRenderer>().SetPosition(1, hitVec);
 						if(hit.collider.gameObject.layer == 9)
 						{
-							_targetTrans.gameObject.GetComponent<PlayerManager>().InjectDamage(2);
+							hit.collider.gameObject.GetComponent<PlayerManager>().InjectDamage(2);
 						}
 						
 						else if(hit.collider.gameObject.layer == 14)
@@ -937,7 +938,7 @@ public class AIScript : MonoBehaviour
 						bulObj.GetComponent<LineRenderer>().SetPosition(1, hitVec);
 						if(hit.collider.gameObject.layer == 9)
 						{
-							_targetTrans.gameObject.GetComponent<PlayerManager>().InjectDamage(2);
+							hit.collider.gameObject.GetComponent<PlayerManager>().InjectDamage(2);
 						}
 						
 						else if(hit.collider.gameObject.layer == 14)

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		public string name;
+		public virtual string name { get; set; }
 		internal bool destroyed;
 
 		public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
@@ -109,6 +109,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		public GameObject gameObject;
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public Transform transform { get { return gameObject.transform; } }
 		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
@@ -214,8 +215,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The player loop, the host's part: it runs frames, invokes and coroutines, destroys and level
-	/// loads. Scenes are registered by name by the program that hosts the scripts.
+	/// The player loop, the host's part: it runs frames (the due destroys, Start, Update, invokes and
+	/// coroutines, then a pending level load). Scenes are registered by name by the program that hosts the scripts.
 	/// </summary>
 	public static class Host
 	{
@@ -268,6 +269,11 @@ namespace UnityEngine
 			frame++;
 			Time.deltaTime = FrameTime * Time.timeScale;
 			Time.now += Time.deltaTime;
+			foreach (var d in destroys.Where(d => d.Item2 <= Time.now).ToList())
+			{
+				destroys.Remove(d);
+				Kill(d.Item1);
+			}
 			List<Action> actions = nextFrame;
 			nextFrame = new List<Action>();
 			actions.ForEach(a => a());
@@ -296,11 +302,6 @@ namespace UnityEngine
 			}
 			tasks.RemoveAll(t => t.stopped || t.owner.destroyed);
 
-			foreach (var d in destroys.Where(d => d.Item2 <= Time.now).ToList())
-			{
-				destroys.Remove(d);
-				Kill(d.Item1);
-			}
 			if (pendingLevel != null)
 			{
 				string level = pendingLevel;
