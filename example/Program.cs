@@ -12,20 +12,19 @@ public static class Program {
 		Host.Frame ();
 
 		string line;
+		float value;
 		while ((line = Console.ReadLine ()) != null) {
 			Console.WriteLine ("> " + line);
 			string[] words = line.Split (new [] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length != 3 && !(words.Length == 2 && words [0] == "wait"))
-				continue;
-			GameObject target = GameObject.Find (words [1]);
-			if (words [0] == "wait") {
-				Host.Run (float.Parse (words [1], CultureInfo.InvariantCulture));
-			} else if (target == null) {
+			if (words.Length == 2 && words [0] == "wait" && float.TryParse (words [1], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) {
+				Host.Run (value);
+			} else if (words.Length == 3 && GameObject.Find (words [1]) == null) {
 				Console.WriteLine ("no active object " + words [1]);
-			} else if (words [0] == "click") {
-				target.SendMessage (words [2]);
-			} else if (words [0] == "slide" && Scenes.sliderHandlers.ContainsKey (words [1])) {
-				target.GetComponent<Slider> ().value = float.Parse (words [2], CultureInfo.InvariantCulture);
+			} else if (words.Length == 3 && words [0] == "click") {
+				GameObject.Find (words [1]).SendMessage (words [2]);
+			} else if (words.Length == 3 && words [0] == "slide" && Scenes.sliderHandlers.ContainsKey (words [1])
+					&& float.TryParse (words [2], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) {
+				GameObject.Find (words [1]).GetComponent<Slider> ().value = value;
 				GameObject.Find ("Zoom").SendMessage (Scenes.sliderHandlers [words [1]]);
 			}
 		}

@@ -174,7 +174,6 @@ public static class Scenes {
 		ai.bulTrail = trail;
 		ai.pistolFire = ai.m60Fire = ai.growl = new AudioClip ();
 
-		health.health = 20f;
 		health.sniperForce = 10f;
 		health.goreSplat = health.dieGrowl = new [] { new AudioClip () };
 		health.headGore = Make ("HeadGore", Vector3.zero);

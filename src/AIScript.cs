@@ -1202,8 +1202,8 @@ public class AIScript : MonoBehaviour
 				
 				Debug.Log("Setting escape");
 				escLoc = escWP;
-				// CancelInvoke also stops PlayGrowl, the target checks and the 0.2 s IsVisual.
-				// IsVisual is restarted every second, and the 0.35 s tick goes on running Escape.
+				// CancelInvoke stops every tick. IsVisual is restarted every second, and the 0.35 s
+				// tick again, so that delFunc (Escape) keeps running.
 				CancelInvoke();
 				InvokeRepeating("IsVisual", 0f, 1f);
 				InvokeRepeating("Update2", 0f, 0.35f);

@@ -14,6 +14,7 @@ public class DamageTests
 		health = ai.GetComponent<BPHealthZpmbie>();
 		Host.Frame();
 		ai.escapeProb = ai.hitHideProb = 1000;
+		health.health = 20f;
 	}
 
 	Transform Part(string tag) { return ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag(tag)); }
@@ -133,6 +134,6 @@ public class DamageTests
 		Assert.Equal(2, Count("Explosion"));
 		Assert.True(body.velocity.z > 0f && body.velocity.y > 0f);
 		Assert.Equal(0f, far.GetComponent<Rigidbody>().velocity.magnitude);
-		Assert.True(zombie.health < 20f);
+		Assert.Equal(new[] { zombie.transform }, Play.Deaths);
 	}
 }

@@ -128,6 +128,7 @@ public class ZombieTests
 		ForwardDamage melee = ai.GetComponent<ForwardDamage>();
 		AICivilMale civilian = GameObject.Find("Civilian1").GetComponent<AICivilMale>();
 		melee.SendDamage(1);
+		Host.Run(0.5f);
 		melee.SendDamage(1);
 		Assert.Equal(2, civilian.health);
 
@@ -251,7 +252,7 @@ public class ZombieTests
 		ai.OnCreate(1f, 2f, 0f, 1, 30);
 		Assert.Equal(2f, ai.speed);
 		Assert.Equal(240f, ai.maxRotSpeed);
-		Assert.Equal(23f, health.health);
+		Assert.Equal(6f, health.health);
 
 		ai.SetPanicSpeed(true);
 		float panic = ai.speed;
