@@ -146,28 +146,46 @@ public class ZombieTests
 		Assert.Equal(new[] { RelayEvents.CurrentEvent.PlayerDied }, Play.Events);
 	}
 
-	[Fact]
-	public void J10_TheGunmanFiresAtThePlayerUntilHisWeaponIsLost()
+	PlayerManager FirstShot()
 	{
 		Load("Zombie1");
 		PlayerManager player = GameObject.Find("Player").GetComponent<PlayerManager>();
 		Assert.True(Play.RunUntil(() => player.health < 20, 12f));
 		Assert.Equal(18, player.health);
-		Assert.Contains(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "BulletTrail" && g.GetComponent<LineRenderer>().GetPosition(1).z > 0f);
+		return player;
+	}
 
+	[Fact]
+	public void J10_TheGunmanFiresAtThePlayerUntilHisWeaponIsLost()
+	{
+		PlayerManager player = FirstShot();
+		Assert.Contains(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "BulletTrail" && g.GetComponent<LineRenderer>().GetPosition(1).z > 0f);
 		Play.Find<AIScript>("Zombie2").WeaponLost();
-		Host.Run(3f);
-		Assert.DoesNotContain("Player health 16", Play.Log.ToString());
+		Host.Run(2.5f);
+		Assert.Equal(18, player.health);
+	}
+
+	[Fact]
+	public void J10_AShotThatFindsThePlayerHurtsHimWhoeverTheTargetIs()
+	{
+		PlayerManager player = FirstShot();
+		AIScript gunman = Play.Find<AIScript>("Zombie2");
+		gunman.playerHuntDist = 0f;
+		gunman._targetTrans = GameObject.Find("Civilian1").transform;
+		Assert.True(Play.RunUntil(() => player.health < 18, 2.5f));
+		Assert.Equal(16, player.health);
 	}
 
 	[Fact]
 	public void J11_TheZombieHidesBehindCoverThenCharges()
 	{
 		Load("Zombie2", "Civilian2", "Civilian3");
+		ai.hideProb = 1;
+		// Just before the first roll for hiding, which comes 2 s after Start.
+		Host.Run(1.98f);
 		Play.Put("Zombie1", -2f, 13f);
-		Host.Frame();
 		ai.SetCharge();
-		ai.LocateHide();
+		Host.Run(0.1f);
 		Assert.Equal("Hide1", ai.curHideWP.name);
 		Assert.Contains(ai.curHideWP, Mutilator.Instance.takenHides);
 		Assert.True(Play.RunUntil(() => ai.isHiding, 6f));
