@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /*	builds the scenes MainMenu and bigTerrain as their scene files hold them */
 public static class Scenes {
 
-	public const int Obstacle = 8, PlayerLayer = 9, Ground = 10, BodyPart = 14;
+	const int Obstacle = 8, PlayerLayer = 9, Ground = 10, BodyPart = 14;
 
 	// The handler that the scene wires to each slider, on the object Zoom.
 	public static readonly Dictionary<string, string> sliderHandlers = new Dictionary<string, string> {
@@ -132,7 +132,7 @@ public static class Scenes {
 	}
 
 	/// <summary>A zombie as its prefab holds it: body parts first, since the scripts read them in Awake.</summary>
-	public static AIScript Zombie (string name, Vector3 position, AIScript.curGun gun, GameObject[] hides, GameObject[] escapes) {
+	static AIScript Zombie (string name, Vector3 position, AIScript.curGun gun, GameObject[] hides, GameObject[] escapes) {
 		GameObject zombie = Make (name, position);
 		Transform abs = Part ("abs", new Vector3 (0f, 1.2f, 0f), zombie.transform).transform;
 		GameObject neck = Make ("neck", abs.position + new Vector3 (0f, 0.4f, 0f), abs);
