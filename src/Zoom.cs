@@ -49,14 +49,15 @@ public class Zoom : MonoBehaviour {
 
 	/// <summary>
 	/// Slider value 1 means no magnification. Moving above 1 enters the scope and returning to
-	/// exactly 1 leaves it. Otherwise the field of view is 60/value, so value 4 gives 15 degrees
-	/// and a quarter of the look speed.
+	/// exactly 1 leaves it. Above 1 the field of view is 60/value, so value 4 gives 15 degrees,
+	/// and each move after entering also sets a quarter of the look speed.
 	/// </summary>
 	public void zoomaa () {
 			if (isZooming && _slider.value == 1) {
 					ActivateZoom (false);
 			} else if (!isZooming && _slider.value > 1) {
 					ActivateZoom (true);
+					Camera.main.fieldOfView = 60 / _slider.value;
 			} else {
 					Camera.main.fieldOfView = 60 / _slider.value;
 					tCNTRL.rotateSpeed = rotSpeed / _slider.value;

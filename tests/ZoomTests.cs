@@ -33,6 +33,7 @@ public class ZoomTests
 		Assert.True(zoom.scopeModel.activeSelf && scopeCross[0].activeSelf && scopeCross[1].activeSelf);
 		Assert.False(cross.activeSelf);
 		Assert.Equal(height - 1f, sniper.transform.position.y, 4);
+		Assert.Equal(30f, Camera.main.fieldOfView);
 		Assert.Equal(5f, pad.rotateSpeed);
 
 		Slide(4f);
