@@ -5,8 +5,8 @@ public class AICivilMale : MonoBehaviour {
 
 	public int health = 10;
 
-	public void Damage (int dama) {
-		health -= dama;
+	public void Damage (int damage) {
+		health -= damage;
 		if (health > 0)
 			return;
 

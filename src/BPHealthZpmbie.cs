@@ -189,7 +189,7 @@ public class BPHealthZpmbie : MonoBehaviour	{
 
 
 
-	public void DecreaseHealth(float numb, Transform bpart, Vector3 grenPos,float gunForce, Vector3 dir)
+	public void DecreaseHealth(float damage, Transform bpart, Vector3 grenPos,float gunForce, Vector3 dir)
 	{
 		hitForce = 600f;
 		direction = dir;
@@ -205,7 +205,7 @@ public class BPHealthZpmbie : MonoBehaviour	{
 		// rolled only when escape fails.
 		if (bpart.CompareTag ("abs")) {
 
-			health -= numb;
+			health -= damage;
 			if (UnityEngine.Random.Range (0, _ai.escapeProb) == 0) {
 				_ai.SetEscape ();
 			} else if (UnityEngine.Random.Range (0, _ai.hitHideProb) == 0) {
@@ -224,8 +224,8 @@ public class BPHealthZpmbie : MonoBehaviour	{
 			}
 		} else if (bpart.CompareTag ("WormHead")) {
 
-			// A head hit deals triple damage. Example: numb 1 takes health 3 to 0.
-			health -= numb*3f;
+			// A head hit deals triple damage. Example: damage 1 takes health 3 to 0.
+			health -= damage*3f;
 			if (UnityEngine.Random.Range (0, _ai.escapeProb) == 0) {
 				_ai.SetEscape ();
 			} else if (UnityEngine.Random.Range (0, _ai.hitHideProb) == 0) {
@@ -244,11 +244,11 @@ public class BPHealthZpmbie : MonoBehaviour	{
 			}
 		} else if (bpart.CompareTag ("armL")) {
 
-			// A limb hit deals half damage to health and full damage to the limb. Example: numb 2
+			// A limb hit deals half damage to health and full damage to the limb. Example: damage 2
 			// takes health 3 to 2 and the limb from 1 to -1. Death returns early, so no escape or
 			// hide roll follows.
-			health -= numb / 2f;
-			armLHP -= numb;
+			health -= damage / 2f;
+			armLHP -= damage;
 			if (health <= 0f && !Dead) {
 				health = 9999;
 				RelayEvents.RelayEnemyDeath(transform);
@@ -267,8 +267,8 @@ public class BPHealthZpmbie : MonoBehaviour	{
 			}
 		} else if (bpart.CompareTag ("armR")) {
 
-			health -= numb / 2f;
-			armRHP -= numb;
+			health -= damage / 2f;
+			armRHP -= damage;
 			if (health <= 0f && !Dead) {
 				health = 9999;
 				RelayEvents.RelayEnemyDeath(transform);
@@ -288,8 +288,8 @@ public class BPHealthZpmbie : MonoBehaviour	{
 			}
 		} else if (bpart.CompareTag ("legL")) {
 
-			health -= numb / 2f;
-			legLHP -= numb;
+			health -= damage / 2f;
+			legLHP -= damage;
 			if (health <= 0f && !Dead) {
 				health = 9999;
 				RelayEvents.RelayEnemyDeath(transform);
@@ -309,8 +309,8 @@ public class BPHealthZpmbie : MonoBehaviour	{
 			}
 		} else if (bpart.CompareTag ("legR")) {
 
-			health -= numb / 2f;
-			legRHP -= numb;
+			health -= damage / 2f;
+			legRHP -= damage;
 			if (health <= 0f && !Dead) {
 				health = 9999;
 				RelayEvents.RelayEnemyDeath(transform);

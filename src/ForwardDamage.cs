@@ -15,7 +15,7 @@ public class ForwardDamage : MonoBehaviour {
 		_transform = transform;
 	}
 
-	public void SendDamage (int dama)
+	public void SendDamage (int damage)
 	{
 		// At most one hit per second. The cooldown is spent even when nothing is damaged.
 		if(Time.time > hitTime)
@@ -26,10 +26,10 @@ public class ForwardDamage : MonoBehaviour {
 			// 2.3 units.
 			if(target != null && target.name != "Player")
 			{
-				target.GetComponent<AICivilMale>().Damage(dama);
+				target.GetComponent<AICivilMale>().Damage(damage);
 			}else if(target != null && target.name == "Player" && Vector3.Distance(target.transform.position, _transform.position) < 2.3f)
 			{
-				target.GetComponent<PlayerManager>().InjectDamage(dama);
+				target.GetComponent<PlayerManager>().InjectDamage(damage);
 				aSource.PlayOneShot(hit);
 				GameManager.Instance.SetBloodScreen();
 			}

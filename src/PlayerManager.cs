@@ -7,8 +7,8 @@ public class PlayerManager : MonoBehaviour {
 
 	private bool dead;
 
-	public void InjectDamage (int dama) {
-		health -= dama;
+	public void InjectDamage (int damage) {
+		health -= damage;
 		Debug.Log ("Player health " + health);
 
 		if (health <= 0 && !dead) {

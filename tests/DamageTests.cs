@@ -19,7 +19,7 @@ public class DamageTests
 
 	Transform Part(string tag) { return ai.GetComponentsInChildren<Transform>().First(t => t.CompareTag(tag)); }
 
-	void Hit(string tag, float numb) { health.DecreaseHealth(numb, Part(tag), Vector3.zero, 200f, Vector3.forward); }
+	void Hit(string tag, float damage) { health.DecreaseHealth(damage, Part(tag), Vector3.zero, 200f, Vector3.forward); }
 
 	int Count(string name) { return GameObject.FindGameObjectsWithTag("Untagged").Count(g => g.name == name); }
 
