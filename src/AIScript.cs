@@ -44,7 +44,7 @@ public class AIScript : MonoBehaviour
 	
 	YieldInstruction lerpShotMoveWait = new WaitForSeconds(0.03f);
 	
-	YieldInstruction ak47FireWait = new WaitForSeconds(0.2f);
+	YieldInstruction m60FireWait = new WaitForSeconds(0.2f);
 	
 	
 	private bool coroutineOn;
@@ -241,7 +241,7 @@ public class AIScript : MonoBehaviour
 		oldSpeed = speed;
 		
 		nodes = GameObject.FindGameObjectsWithTag("node");
-		fbbik = GetComponent<BipedIK>();
+		bipedIK = GetComponent<BipedIK>();
 		ScanTargets();
 	
 	}
@@ -251,7 +251,7 @@ public class AIScript : MonoBehaviour
 		CancelInvoke();
 		speed = 0f;		
 		delFunc = null;
-		if(fbbik) fbbik.enabled = false;
+		if(bipedIK) bipedIK.enabled = false;
 		StopAllCoroutines();
 		
 		coroutineRunning = false;
@@ -276,7 +276,7 @@ public class AIScript : MonoBehaviour
 		oldSpeed = speed;
 		_animator.SetFloat("speed", speed);
 		
-		paniSpdFloat = Random.Range(1f, 1.7f);
+		panicSpeedBoost = Random.Range(1f, 1.7f);
 		
 		maxRotSpeed = speed * 120f;
 		rangeOfSight = Random.Range(950, 4000);
@@ -359,10 +359,10 @@ public class AIScript : MonoBehaviour
 	}
 	
 	bool panicSpeed;
-	float paniSpdFloat;
+	float panicSpeedBoost;
 	
 	/// <summary>
-	/// paniSpdFloat is added and later subtracted as a pair; the panicSpeed flag keeps the boost
+	/// panicSpeedBoost is added and later subtracted as a pair; the panicSpeed flag keeps the boost
 	/// from being applied twice. Rotation speed is tied to movement speed at 120 degrees per second
 	/// per unit.
 	/// </summary>
@@ -370,14 +370,14 @@ public class AIScript : MonoBehaviour
 	{
 		if(set && !panicSpeed)// setting panic
 		{
-			speed += paniSpdFloat;
+			speed += panicSpeedBoost;
 			maxRotSpeed = speed * 120f;
 			_animator.SetFloat("speed", speed);
 			panicSpeed = true;
 		}
 		else if(!set && panicSpeed)
 		{
-			speed -= paniSpdFloat;
+			speed -= panicSpeedBoost;
 			maxRotSpeed = speed * 120f;
 			_animator.SetFloat("speed", speed);
 			panicSpeed = false;
@@ -886,11 +886,11 @@ public class AIScript : MonoBehaviour
 			case curGun.pistol:
 				yield return new WaitForSeconds(2f);
 
-				float t1 = Time.time + Random.Range(4, 7);
+				float pistolStopTime = Time.time + Random.Range(4, 7);
 				shotLine.LookAt(_targetTrans);
 				// The loop stops early if the weapon is lost or the target is destroyed. Total
 				// firing lasts 4 to 6 whole seconds after a 2 s wind-up.
-				while(Time.time < t1 && _gunn != curGun.none && _targetTrans)
+				while(Time.time < pistolStopTime && _gunn != curGun.none && _targetTrans)
 				{
 					aSource.PlayOneShot(pistolFire);
 					muzzleFireM60.Play();
@@ -922,8 +922,8 @@ public class AIScript : MonoBehaviour
 			case curGun.m60:
 				yield return new WaitForSeconds(2f);
 
-				float t2 = Time.time + Random.Range(4, 7);
-				while(Time.time < t2 && _gunn != curGun.none && _targetTrans)
+				float m60StopTime = Time.time + Random.Range(4, 7);
+				while(Time.time < m60StopTime && _gunn != curGun.none && _targetTrans)
 				{
 					aSource.PlayOneShot(m60Fire);
 					muzzleFireM60.Play();
@@ -948,7 +948,7 @@ public class AIScript : MonoBehaviour
 					}
 					
 					
-					yield return ak47FireWait;
+					yield return m60FireWait;
 				}
 				break;
 		}
@@ -1436,7 +1436,7 @@ public class AIScript : MonoBehaviour
 
     GameObject[] nodes;
     GameObject lastWP;
-    BipedIK fbbik;
+    BipedIK bipedIK;
     BPHealthZpmbie bpzombie;
 	#endregion
 }
