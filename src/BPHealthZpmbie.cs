@@ -356,8 +356,8 @@ public class BPHealthZpmbie : MonoBehaviour	{
 				// The gore spawns at the part's parent and the blood attaches to the grandparent,
 				// so the head part needs two parent levels.
 				Instantiate (headGore, bpart.parent.position, bpart.parent.rotation*Quaternion.Euler(270f,0,0));
-				GameObject a = Instantiate (bloodHead, bpart.parent.position, bpart.parent.rotation*Quaternion.Euler(270f,0,0)) as GameObject;
-				a.transform.parent = bpart.parent.parent;
+				GameObject blood = Instantiate (bloodHead, bpart.parent.position, bpart.parent.rotation*Quaternion.Euler(270f,0,0)) as GameObject;
+				blood.transform.parent = bpart.parent.parent;
 				bpart.GetComponent<Rigidbody>().AddForce(direction * UnityEngine.Random.Range(1f, sniperForce/2), ForceMode.Impulse);
 				bpart.GetComponent<Rigidbody>().AddForce(Vector3.up * sniperForce/3, ForceMode.Impulse);
 

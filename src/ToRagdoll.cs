@@ -17,7 +17,7 @@ public class ToRagdoll : MonoBehaviour {
 	CharacterJoint[] joints;
 	CharacterController cc;
 	Animator _anim;
-	AIScript aiSkript;
+	AIScript aiScript;
 	AudioSource aSource;
 
 	/// <summary>
@@ -30,7 +30,7 @@ public class ToRagdoll : MonoBehaviour {
 		joints = GetComponentsInChildren<CharacterJoint>();
 		cc = GetComponent<CharacterController>();
 		_anim = GetComponent<Animator>();
-		aiSkript = GetComponent<AIScript>();
+		aiScript = GetComponent<AIScript>();
 		aSource = GetComponent<AudioSource>();
 		
 		for(int i = 0; i < rBodies.Length; i++)
@@ -65,7 +65,7 @@ public class ToRagdoll : MonoBehaviour {
 		}
 
 		cc.enabled = true;
-		aiSkript.enabled = true;
+		aiScript.enabled = true;
 		_anim.enabled = true;
 
 		hShot = false;

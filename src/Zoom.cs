@@ -9,7 +9,7 @@ public class Zoom : MonoBehaviour {
 	public Slider _slider;
 	public Slider _sensSlider;
 
-	private touchCntrl tCNTRL;	
+	private touchCntrl touchControl;	
 	private float rotSpeed;
 	private float origrotSpeed;	
 	private GameObject fps_sniper;
@@ -26,8 +26,8 @@ public class Zoom : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		tCNTRL = GameObject.Find ("TPAD").GetComponent<touchCntrl> ();
-		rotSpeed = tCNTRL.rotateSpeed;
+		touchControl = GameObject.Find ("TPAD").GetComponent<touchCntrl> ();
+		rotSpeed = touchControl.rotateSpeed;
 		origrotSpeed = rotSpeed;
 
 		fps_sniper = GameObject.Find ("fps_sniper");
@@ -60,7 +60,7 @@ public class Zoom : MonoBehaviour {
 					Camera.main.fieldOfView = 60 / _slider.value;
 			} else {
 					Camera.main.fieldOfView = 60 / _slider.value;
-					tCNTRL.rotateSpeed = rotSpeed / _slider.value;
+					touchControl.rotateSpeed = rotSpeed / _slider.value;
 			}
 	}
 
@@ -70,9 +70,9 @@ public class Zoom : MonoBehaviour {
 		rotSpeed = origrotSpeed + _sensSlider.value * origrotSpeed;
 
 		if (_slider.value > 1)
-			tCNTRL.rotateSpeed = rotSpeed/_slider.value;
+			touchControl.rotateSpeed = rotSpeed/_slider.value;
 		else
-			tCNTRL.rotateSpeed = rotSpeed;
+			touchControl.rotateSpeed = rotSpeed;
 	}
 
 	public void SaveNewChange () {
@@ -100,7 +100,7 @@ public class Zoom : MonoBehaviour {
 					fps_sniper.transform.Translate (-Vector3.up);				
 
 					// Scoped look speed stays 5 below rotSpeed until the zoom slider moves again.
-					tCNTRL.rotateSpeed = rotSpeed - 5;
+					touchControl.rotateSpeed = rotSpeed - 5;
 			
 					crosshair.SetActive (false);
 					ActivateScopeCross (true);
@@ -114,7 +114,7 @@ public class Zoom : MonoBehaviour {
 
 					Camera.main.fieldOfView = 60;
 					
-					tCNTRL.rotateSpeed = rotSpeed;
+					touchControl.rotateSpeed = rotSpeed;
 						
 					crosshair.SetActive (true);
 					ActivateScopeCross (false);	
