@@ -24,7 +24,7 @@ public class DamageTests
 	int Count(string name) { return GameObject.FindGameObjectsWithTag("Untagged").Count(g => g.name == name); }
 
 	[Fact]
-	public void J15_EachPartTakesItsShareAndTheZombieDiesAtZero()
+	public void EachPartTakesItsShareAndTheZombieDiesAtZero()
 	{
 		Load();
 		Hit("abs", 1f);
@@ -53,7 +53,7 @@ public class DamageTests
 	}
 
 	[Fact]
-	public void J15_AHeadshotKillLeavesGoreAndAPooledZombieComesBack()
+	public void AHeadshotKillLeavesGoreAndAPooledZombieComesBack()
 	{
 		Load();
 		int gore = Count("HeadGore");
@@ -69,7 +69,7 @@ public class DamageTests
 	}
 
 	[Fact]
-	public void J15_AHitEndsHidingAndMayStartEscapeOrHiding()
+	public void AHitEndsHidingAndMayStartEscapeOrHiding()
 	{
 		Load();
 		ai.SetCharge();
@@ -91,7 +91,7 @@ public class DamageTests
 	}
 
 	[Fact]
-	public void J16_TheRagdollTakesOverAndIsUndoneOnDisable()
+	public void TheRagdollTakesOverAndIsUndoneOnDisable()
 	{
 		Load();
 		ToRagdoll ragdoll = ai.GetComponent<ToRagdoll>();
@@ -112,7 +112,7 @@ public class DamageTests
 	}
 
 	[Fact]
-	public void J17_TheGrenadePushesAndDamagesWhatIsNear()
+	public void TheGrenadePushesAndDamagesWhatIsNear()
 	{
 		Play.Load("bigTerrain", "Zombie2");
 		BPHealthZpmbie zombie = Play.Find<BPHealthZpmbie>("Zombie1");

@@ -4,7 +4,7 @@ using Xunit;
 public class MenuTests
 {
 	[Fact]
-	public void J1_MainMenuStartsTheLevelRatesAndExits()
+	public void MainMenuStartsTheLevelRatesAndExits()
 	{
 		Play.Load("MainMenu");
 		GameObject manager = GameObject.Find("GameManager");
@@ -24,7 +24,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J2_PauseResumeAndBackToTheMenu()
+	public void PauseResumeAndBackToTheMenu()
 	{
 		Play.Load("bigTerrain");
 		GameObject manager = GameObject.Find("GameManager");
@@ -44,7 +44,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J3_PlayerDeathShowsGameOverAndTheInterstitialOnceLoaded()
+	public void PlayerDeathShowsGameOverAndTheInterstitialOnceLoaded()
 	{
 		Play.Load("bigTerrain");
 		GameObject.Find("Player").GetComponent<PlayerManager>().InjectDamage(20);
@@ -59,7 +59,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J3_LostCiviliansAndAWonStageShowTheMenuWithoutResume()
+	public void LostCiviliansAndAWonStageShowTheMenuWithoutResume()
 	{
 		Play.Load("bigTerrain", "Zombie1", "Zombie2");
 		GameManager manager = GameManager.Instance;
@@ -83,7 +83,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J4_AdsLoadShowAndAreDestroyed()
+	public void AdsLoadShowAndAreDestroyed()
 	{
 		Play.Load("MainMenu");
 		Host.Run(0.1f);

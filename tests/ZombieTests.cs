@@ -18,7 +18,7 @@ public class ZombieTests
 	bool Attacking() { return anim.GetBool("Hit") || anim.GetBool("hitHand"); }
 
 	[Fact]
-	public void J7_TheZombieHuntsTheNearestCivilianAndAttacks()
+	public void TheZombieHuntsTheNearestCivilianAndAttacks()
 	{
 		Load();
 		Host.Frame();
@@ -30,7 +30,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J7_TheZombieTurnsOnANearPlayerAndLetsHimGoBeyondTwiceTheDistance()
+	public void TheZombieTurnsOnANearPlayerAndLetsHimGoBeyondTwiceTheDistance()
 	{
 		Load("Zombie2");
 		Host.Frame();
@@ -47,7 +47,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J7_TheZombieTakesANewTargetWhenItsTargetDies()
+	public void TheZombieTakesANewTargetWhenItsTargetDies()
 	{
 		Load("Zombie2");
 		Host.Frame();
@@ -56,7 +56,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J7_WithoutSightTheZombieWandersBetweenNodes()
+	public void WithoutSightTheZombieWandersBetweenNodes()
 	{
 		Load("Zombie2", "Civilian2", "Civilian3");
 		Play.Put("Civilian1", 0f, 14f);
@@ -78,7 +78,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J7_AnAttackGoesOnUntilTheTargetIsHalfAUnitBeyondReach()
+	public void AnAttackGoesOnUntilTheTargetIsHalfAUnitBeyondReach()
 	{
 		Load("Zombie2");
 		GameObject.Find("Civilian1").GetComponent<AICivilMale>().health = 100;
@@ -94,7 +94,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J8_PathsGoAroundTheWallOrAreNull()
+	public void PathsGoAroundTheWallOrAreNull()
 	{
 		Host.Reset();
 		GameObject wall = new GameObject("Wall") { layer = 8 };
@@ -120,7 +120,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J9_MeleeHurtsCiviliansAndANearPlayerOnceASecond()
+	public void MeleeHurtsCiviliansAndANearPlayerOnceASecond()
 	{
 		Load("Zombie2");
 		Host.Frame();
@@ -156,7 +156,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J10_TheGunmanFiresAtThePlayerUntilHisWeaponIsLost()
+	public void TheGunmanFiresAtThePlayerUntilHisWeaponIsLost()
 	{
 		PlayerManager player = FirstShot();
 		Assert.Contains(GameObject.FindGameObjectsWithTag("Untagged"), g => g.name == "BulletTrail" && g.GetComponent<LineRenderer>().GetPosition(1).z > 0f);
@@ -166,7 +166,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J10_AShotThatFindsThePlayerHurtsHimWhoeverTheTargetIs()
+	public void AShotThatFindsThePlayerHurtsHimWhoeverTheTargetIs()
 	{
 		PlayerManager player = FirstShot();
 		AIScript gunman = Play.Find<AIScript>("Zombie2");
@@ -177,7 +177,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J11_TheZombieHidesBehindCoverThenCharges()
+	public void TheZombieHidesBehindCoverThenCharges()
 	{
 		Load("Zombie2", "Civilian2", "Civilian3");
 		ai.hideProb = 1;
@@ -196,7 +196,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J11_TakenAndUncoveredPointsArePassedOver()
+	public void TakenAndUncoveredPointsArePassedOver()
 	{
 		Load("Zombie2", "Civilian2", "Civilian3");
 		Play.Put("Zombie1", -2f, 16f);
@@ -216,7 +216,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J12_TheZombieEscapesThroughTheExit()
+	public void TheZombieEscapesThroughTheExit()
 	{
 		Load("Zombie2");
 		Host.Run(0.1f);
@@ -227,7 +227,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J12_AnExitThatCannotBeReachedOrSeenIsNotTaken()
+	public void AnExitThatCannotBeReachedOrSeenIsNotTaken()
 	{
 		Load("Zombie2");
 		GameObject cage = new GameObject("Cage") { layer = 8 };
@@ -240,7 +240,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J13_TheZombieCrawlsBitesAndCrawlsOn()
+	public void TheZombieCrawlsBitesAndCrawlsOn()
 	{
 		Load("Zombie2");
 		GameObject.Find("Civilian1").GetComponent<AICivilMale>().health = 100;
@@ -261,7 +261,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J14_SpawnSetupPanicAndRemoval()
+	public void SpawnSetupPanicAndRemoval()
 	{
 		Load("Zombie2");
 		Host.Frame();
@@ -296,7 +296,7 @@ public class ZombieTests
 	}
 
 	[Fact]
-	public void J14_HealthRisesWithTheKillBands()
+	public void HealthRisesWithTheKillBands()
 	{
 		Load("Zombie2");
 		BPHealthZpmbie health = ai.GetComponent<BPHealthZpmbie>();

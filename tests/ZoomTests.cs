@@ -20,7 +20,7 @@ public class ZoomTests
 	}
 
 	[Fact]
-	public void J5_TheScopeOpensZoomsAndCloses()
+	public void TheScopeOpensZoomsAndCloses()
 	{
 		Load();
 		GameObject cross = GameObject.Find("Cross"), sniper = GameObject.Find("fps_sniper");
@@ -53,7 +53,7 @@ public class ZoomTests
 	}
 
 	[Fact]
-	public void J6_SensitivityScalesTheLookSpeedAndIsReadBack()
+	public void SensitivityScalesTheLookSpeedAndIsReadBack()
 	{
 		Load();
 		Host.Frame();
