@@ -623,8 +623,7 @@ public class AIScript : MonoBehaviour
 		else if(_gunn != curGun.none && (startShooting == true)&& targetDist > shootDist)
 		{
 			
-			int rand = Random.Range(3, 7);
-			Invoke("SetShoot", rand);
+			Invoke("SetShoot", Random.Range(3, 7));
 			
 			startShooting = false;
 		}
@@ -745,8 +744,7 @@ public class AIScript : MonoBehaviour
 			delFunc = Crawl;
 			visTarget = _targetTrans;
 			moveTarget = _targetTrans;
-			Vector3 tempAng = _transform.rotation.eulerAngles;
-			zeroVec.y = tempAng.y;
+			zeroVec.y = _transform.rotation.eulerAngles.y;
 			_transform.rotation = Quaternion.Euler(zeroVec);
 			
 			// delFunc was just set to Crawl above, so this branch is always taken.
